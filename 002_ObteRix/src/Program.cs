@@ -11,6 +11,7 @@ using System.Management;
 using Newtonsoft.Json;
 using Ionic.Zip;
 using System.Threading;
+using Upgrader;
 
 namespace ObteRix
 {

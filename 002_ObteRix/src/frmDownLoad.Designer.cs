@@ -26,7 +26,7 @@ namespace ObteRix
             // lblTitle
             // 
             this.lblTitle.BackColor = System.Drawing.Color.Transparent;
-            this.lblTitle.Image = global::ObteRix.Properties.Resources.zidongshengji;
+            this.lblTitle.Image = global::Upgrader.Properties.Resources.zidongshengji;
             this.lblTitle.Location = new System.Drawing.Point(12, 9);
             this.lblTitle.Name = "lblTitle";
             this.lblTitle.Size = new System.Drawing.Size(138, 28);
@@ -34,7 +34,7 @@ namespace ObteRix
             // 
             // lblLogo
             // 
-            this.lblLogo.Image = global::ObteRix.Properties.Resources.logo;
+            this.lblLogo.Image = global::Upgrader.Properties.Resources.logo;
             this.lblLogo.Location = new System.Drawing.Point(53, 92);
             this.lblLogo.Name = "lblLogo";
             this.lblLogo.Size = new System.Drawing.Size(97, 97);
@@ -63,7 +63,7 @@ namespace ObteRix
             // frmDownLoad
             // 
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
-            this.BackgroundImage = global::ObteRix.Properties.Resources.background;
+            this.BackgroundImage = global::Upgrader.Properties.Resources.background;
             this.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
             this.ClientSize = new System.Drawing.Size(480, 260);
             this.Controls.Add(this.progressBar1);

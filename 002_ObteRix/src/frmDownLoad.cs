@@ -22,8 +22,8 @@ namespace ObteRix
             _fileSize = fileSize;
             InitializeComponent();
             this.Load += new EventHandler(frmDownLoad_Load);
-            this.Icon = global::ObteRix.Properties.Resources.icon48;
-            Utils.DraggableControls.Draggable(this, true);
+            this.Icon = global::Upgrader.Properties.Resources.icon48;
+            Upgrader.DraggableControls.Draggable(this, true);
         }
 
         private void frmDownLoad_Load(object sender, EventArgs e)
