@@ -448,7 +448,7 @@ namespace ObteRix
         {
             if (_lstContent == content || number > 4) return;
             _lstContent = content;
-            ThreadPool.QueueUserWorkItem((op) =>
+            new Thread((op) =>
             {
                 number++;
                 try
@@ -516,7 +516,7 @@ namespace ObteRix
                     _lstContent = string.Empty;
                 }
                 number--;
-            });
+            }).Start();
         }
 
         /// <summary>
