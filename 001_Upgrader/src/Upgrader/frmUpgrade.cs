@@ -16,7 +16,6 @@ namespace Upgrader
     /// </summary>
     public class frmUpgrade : Form
     {
-        private IContainer components;
         private string _downloadUri;
         private string _filename;
         private string _fileSize;
@@ -36,15 +35,6 @@ namespace Upgrader
             base.Icon = Properties.Resources.icon48;
             base.Load += new EventHandler(this.frmUpgrade_Load);
             DraggableControls.Draggable(this, this, true);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (this.components != null))
-            {
-                this.components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         private void frmUpgrade_Load(object sender, EventArgs e)
