@@ -94,7 +94,7 @@ namespace Tests
         }
 
         [Fact]
-        public void U5_LabelsDragTheFormButtonsDoNot()
+        public void U5_LabelsDragTheFormUntilDisabledButtonsDoNot()
         {
             using (Form form = new Form { Location = new Point(100, 100) })
             {
@@ -107,6 +107,11 @@ namespace Tests
                 Raise(label, "OnMouseMove", 14, 2);
                 Raise(label, "OnMouseUp", 14, 2);
                 Assert.Equal(new Point(104, 97), form.Location);
+                DraggableControls.Draggable(form, form, false);
+                Raise(label, "OnMouseDown", 10, 5);
+                Raise(label, "OnMouseMove", 14, 2);
+                Assert.Equal(new Point(104, 97), form.Location);
+                DraggableControls.Draggable(form, form, true);
                 Raise(button, "OnMouseDown", 10, 5);
                 Raise(button, "OnMouseMove", 30, 30);
                 Assert.Equal(new Point(104, 97), form.Location);

@@ -33,6 +33,7 @@ namespace Upgrader
                 control.MouseUp -= new MouseEventHandler(DraggableControls.control_MouseUp);
                 control.MouseMove -= new MouseEventHandler(DraggableControls.control_MouseMove);
                 draggables.Remove(control);
+                foreach (Control child in control.Controls) Draggable(child, false);
             }
         }
 
@@ -49,8 +50,10 @@ namespace Upgrader
             {
                 control.MouseDown -= new MouseEventHandler(DraggableControls.control_MouseDown);
                 control.MouseUp -= new MouseEventHandler(DraggableControls.control_MouseUp);
-                control.MouseMove -= new MouseEventHandler(DraggableControls.control_MouseMove);
+                control.MouseMove -= new MouseEventHandler(DraggableControls.parent_MouseMove);
                 draggables.Remove(control);
+                parents.Remove(control);
+                foreach (Control child in control.Controls) Draggable(child, parent, false);
             }
         }
 
@@ -59,7 +62,7 @@ namespace Upgrader
         /// </summary>
         private static void AddMouseEventRecursively(Control control, Control parent)
         {
-            // Add throws if this control or any descendant is already registered, while Draggable
+            // Add throws if a descendant is already registered by a call of its own, while Draggable
             // checks only the top control.
             draggables.Add(control, false);
             parents.Add(control, parent);
