@@ -104,6 +104,9 @@ namespace Tests
                 app.Run("ObteRix.exe", "toggle");
                 Assert.Equal(new long[] { 300001, 100 }, new[] { "iBase.dll", "iBase152.dll" }.Select(f => Size(app.Path(f))));
                 Assert.Equal(new[] { "toggle" }, app.Starts());
+                File.Delete(app.Path("iBase152.dll"));
+                app.Run("ObteRix.exe", "toggle");
+                Assert.Equal(300001, Size(app.Path("iBase.dll")));
             }
         }
 

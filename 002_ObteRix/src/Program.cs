@@ -77,6 +77,10 @@ namespace ObteRix
                     {
                         File.Move(Application.StartupPath + "\\iBase152.dll", Application.StartupPath + "\\iBase.dll");
                     }
+                    else
+                    {
+                        File.Move(Application.StartupPath + "\\iBase382.dll", Application.StartupPath + "\\iBase.dll");
+                    }
                 }
                 else
                 {
@@ -87,6 +91,10 @@ namespace ObteRix
                     if (File.Exists(Application.StartupPath + "\\iBase382.dll"))
                     {
                         File.Move(Application.StartupPath + "\\iBase382.dll", Application.StartupPath + "\\iBase.dll");
+                    }
+                    else
+                    {
+                        File.Move(Application.StartupPath + "\\iBase152.dll", Application.StartupPath + "\\iBase.dll");
                     }
                 }
                 //启动主程序
