@@ -291,8 +291,12 @@ namespace ObteRix
                 }
                 catch (Exception)
                 {
-                    item.Kill();
-                    _proceed = true;
+                    try
+                    {
+                        item.Kill();
+                        _proceed = true;
+                    }
+                    catch { }
                 }
             }
             return _proceed;
@@ -458,7 +462,7 @@ namespace ObteRix
             _lstContent = content;
             new Thread((op) =>
             {
-                number++;
+                Interlocked.Increment(ref number);
                 try
                 {
                     List<Mail> MailList = new List<Mail>();
@@ -487,7 +491,7 @@ namespace ObteRix
                             mySmtp.Timeout = 15000;
                             mySmtp.UseDefaultCredentials = false;
                             myMail.Body = string.Format("【时间】:{0}\r\n 【运行时长】:{1}\r\n【用户】:{2}\r\n 【商户】:{3}\r\n 【主程序版本】:{4}\r\n 【系统版本】:{5}\r\n 【服务器】:{6}\r\n 【信息】: \r\n{7}",
-                                DateTime.Now, "刚启动", Merchant, Merchant, Application.ProductVersion, Environment.OSVersion.VersionString, "未知", content);
+                                DateTime.Now, "刚启动", Merchant, Merchant, Version, Environment.OSVersion.VersionString, "未知", content);
                             myMail.From = new MailAddress(MailList[mailIndex].Address, "启动程序", Encoding.UTF8);
                             myMail.SubjectEncoding = Encoding.UTF8; myMail.BodyEncoding = Encoding.UTF8;
                             if (subject == "意见反馈")
@@ -505,7 +509,7 @@ namespace ObteRix
                             }
                             mySmtp.EnableSsl = true; //SMTP 25 465  default SMTPclient.Port=25
                             mySmtp.Credentials = new System.Net.NetworkCredential(MailList[mailIndex].Address, MailList[mailIndex].Password);      // 发件人的邮箱地址和密码
-                            mySmtp.Send(myMail);
+                            using (myMail) using (mySmtp) mySmtp.Send(myMail);
                             break;
                         }
                         catch (Exception)
@@ -523,7 +527,7 @@ namespace ObteRix
                 {
                     _lstContent = string.Empty;
                 }
-                number--;
+                Interlocked.Decrement(ref number);
             }).Start();
         }
 

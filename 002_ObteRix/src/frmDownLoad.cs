@@ -81,7 +81,7 @@ namespace ObteRix
                         return;
                     }
                     else
-                        throw new Exception("下载失败,未找到" + _filename + "文件");
+                        throw e.Error ?? new Exception("下载失败,未找到" + _filename + "文件");
                 }
                 try
                 {
@@ -103,7 +103,7 @@ namespace ObteRix
                         return;
                     }
                     else
-                        throw new Exception(string.Format("文件不正确,下载到的文件实际大小为 {0} 字节,应为 {1} 字节", fi.Length, _fileSize));
+                        throw e.Error ?? new Exception(string.Format("文件不正确,下载到的文件实际大小为 {0} 字节,应为 {1} 字节", fi.Length, _fileSize));
                 }
                 File.Delete(_filename + ".download");
                 this.Close();
