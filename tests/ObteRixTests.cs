@@ -19,7 +19,7 @@ namespace Tests
         static long Size(string file) { return new FileInfo(file).Length; }
 
         [Fact]
-        public void O1_NewerPackageIsDownloadedUnpackedAndItsSetupStarted()
+        public void NewerPackageIsDownloadedUnpackedAndItsSetupStarted()
         {
             using (Folder app = Install())
             using (UpgradeServer server = new UpgradeServer(app.Zip("isetup.exe", "selviNor.exe", "new.txt", "new"), "2.0.0.0"))
@@ -35,7 +35,7 @@ namespace Tests
         }
 
         [Fact]
-        public void O1_NoNewerPackageStartsTheMainProgramWithoutCheck()
+        public void NoNewerPackageStartsTheMainProgramWithoutCheck()
         {
             using (Folder app = Install())
             using (UpgradeServer server = new UpgradeServer(app.Zip("new.txt", "new"), "1.0.0.0", 55555))
@@ -47,7 +47,7 @@ namespace Tests
         }
 
         [Fact]
-        public void O1_BadAnswerIsTriedFourTimesThenMailedAndTheMainProgramStarted()
+        public void BadAnswerIsTriedFourTimesThenMailedAndTheMainProgramStarted()
         {
             using (Folder app = Install())
             using (UpgradeServer server = new UpgradeServer(app.Zip("new.txt", "new"), "2.0.0.0"))
@@ -63,7 +63,7 @@ namespace Tests
         }
 
         [Fact]
-        public void O2_DownloadArgumentUpgradesFromTheGivenPackage()
+        public void DownloadArgumentUpgradesFromTheGivenPackage()
         {
             using (Folder app = Install())
             using (UpgradeServer server = new UpgradeServer(app.Zip("new.txt", "new"), "2.0.0.0"))
@@ -76,7 +76,7 @@ namespace Tests
         }
 
         [Fact]
-        public void O6_WrongSizedDownloadIsRetriedTwiceThenTheMainProgramStarted()
+        public void WrongSizedDownloadIsRetriedTwiceThenTheMainProgramStarted()
         {
             using (Folder app = Install())
             using (UpgradeServer server = new UpgradeServer(app.Zip("new.txt", "new"), "2.0.0.0"))
@@ -89,7 +89,7 @@ namespace Tests
         }
 
         [Fact]
-        public void O3_ToggleClosesTheMainProgramAndSwapsIBaseBySize()
+        public void ToggleClosesTheMainProgramAndSwapsIBaseBySize()
         {
             using (Folder app = Install())
             {
@@ -111,7 +111,7 @@ namespace Tests
         }
 
         [Fact]
-        public void O4_OtherArgumentStartsTheMainProgram()
+        public void OtherArgumentStartsTheMainProgram()
         {
             using (Folder app = Install())
             {
@@ -121,7 +121,7 @@ namespace Tests
         }
 
         [Fact]
-        public void O5_SameContentIsNotMailedTwiceInARow()
+        public void SameContentIsNotMailedTwiceInARow()
         {
             string once = Guid.NewGuid().ToString("N"), next = Guid.NewGuid().ToString("N");
             Launcher.ReportErrorByMail("意见反馈", once);
@@ -134,7 +134,7 @@ namespace Tests
         }
 
         [Fact]
-        public void O7_EFAndDFRoundTrip()
+        public void EFAndDFRoundTrip()
         {
             string secret = Launcher.EF("商户1001", "12345678");
             Assert.NotEqual("商户1001", secret);

@@ -23,7 +23,7 @@ namespace Tests
         }
 
         [Fact]
-        public void U1_EndsTheProgramUnpacksIntoItsFolderAndStartsIt()
+        public void EndsTheProgramUnpacksIntoItsFolderAndStartsIt()
         {
             using (Folder app = new Folder("Upgrader.exe"))
             using (UpgradeServer server = new UpgradeServer(app.Zip("selviNor.exe", "selviNor.exe", "new.txt", "new"), "2.0"))
@@ -39,7 +39,7 @@ namespace Tests
         }
 
         [Fact]
-        public void U2_AlertClosedWithXAnswersCancel()
+        public void AlertClosedWithXAnswersCancel()
         {
             using (frmAlert alert = new frmAlert("提示", "请先关闭主程序") { ShowButtons = true })
             {
@@ -50,7 +50,7 @@ namespace Tests
         }
 
         [Fact]
-        public void U3_OtherThanFourArgumentsSaysTheUpdaterFailedToStart()
+        public void OtherThanFourArgumentsSaysTheUpdaterFailedToStart()
         {
             string content = null;
             Folder.Answering(() => Main("a", "b", "c"), form => { content = Folder.Text(form, "lblContent"); form.Close(); });
@@ -58,7 +58,7 @@ namespace Tests
         }
 
         [Fact]
-        public void U4_WrongSizeAsksToDownloadAgainOrQuitAndStartTheProgram()
+        public void WrongSizeAsksToDownloadAgainOrQuitAndStartTheProgram()
         {
             using (Folder app = new Folder("selviNor.exe"))
             using (UpgradeServer server = new UpgradeServer(app.Zip("new.txt", "new"), "2.0"))
@@ -76,7 +76,7 @@ namespace Tests
         }
 
         [Fact]
-        public void U5_ProgressBarClampsItsValueAndFillsInProportion()
+        public void ProgressBarClampsItsValueAndFillsInProportion()
         {
             using (RProgressBar bar = new RProgressBar { Width = 200, Height = 10, FillColor = Color.Red })
             using (Bitmap bitmap = new Bitmap(200, 10))
@@ -94,7 +94,7 @@ namespace Tests
         }
 
         [Fact]
-        public void U5_LabelsDragTheFormUntilDisabledButtonsDoNot()
+        public void LabelsDragTheFormUntilDisabledButtonsDoNot()
         {
             using (Form form = new Form { Location = new Point(100, 100) })
             {
