@@ -190,10 +190,10 @@ namespace ObteRix
                 }
                 if (!IsMainRunning())//没有关联的正在运行的程序了
                 {
-                    bool UnzipSucess = LaunchHelper.Unzip(filename);//解压Zip文件并尝试删除,并不影响升级功能,不用考虑删除是否成功
+                    bool unzipSucceeded = LaunchHelper.Unzip(filename);//解压Zip文件并尝试删除,并不影响升级功能,不用考虑删除是否成功
                     try
                     {
-                        if (UnzipSucess) File.Delete(filename);
+                        if (unzipSucceeded) File.Delete(filename);
                     }
                     catch { }
                     if (File.Exists(Path.Combine(Application.StartupPath, "isetup.exe")))//如果升级包有iSetup，则需要启动
@@ -250,9 +250,9 @@ namespace ObteRix
             try
             {
                 int num = 0;
-                Process[] cc = Process.GetProcessesByName("selviNor");
-                if (cc.Length == 0) return false;
-                foreach (System.Diagnostics.Process item in cc)
+                Process[] processes = Process.GetProcessesByName("selviNor");
+                if (processes.Length == 0) return false;
+                foreach (System.Diagnostics.Process item in processes)
                 {
                     try
                     {
@@ -276,17 +276,17 @@ namespace ObteRix
         /// </summary>
         public static bool CloseApps()
         {
-            bool _proceed = false;
-            Process[] c = Process.GetProcessesByName("selviNor");
-            if (c.Length == 0) return true;
-            foreach (Process item in c)
+            bool closed = false;
+            Process[] processes = Process.GetProcessesByName("selviNor");
+            if (processes.Length == 0) return true;
+            foreach (Process item in processes)
             {
                 try
                 {
                     if (string.Compare(ProcessExecutablePath(item), Path.Combine(Application.StartupPath, "selviNor.exe"), true) == 0)
                     {
                         item.Kill();
-                        _proceed = true;
+                        closed = true;
                     }
                 }
                 catch (Exception)
@@ -294,12 +294,12 @@ namespace ObteRix
                     try
                     {
                         item.Kill();
-                        _proceed = true;
+                        closed = true;
                     }
                     catch { }
                 }
             }
-            return _proceed;
+            return closed;
         }
         #endregion
 
@@ -451,18 +451,18 @@ namespace ObteRix
             public int Port { get; set; }
         }
 
-        private static volatile int number = 0;
-        private static volatile string _lstContent = string.Empty;
+        private static volatile int _sendingMails = 0;
+        private static volatile string _lastContent = string.Empty;
         /// <summary>
         /// 发送HTML格式邮件
         /// </summary>
         public static void ReportErrorByMail(string subject, string content, string senderName = "selviNorClient")
         {
-            if (_lstContent == content || number > 4) return;
-            _lstContent = content;
+            if (_lastContent == content || _sendingMails > 4) return;
+            _lastContent = content;
             new Thread((op) =>
             {
-                Interlocked.Increment(ref number);
+                Interlocked.Increment(ref _sendingMails);
                 try
                 {
                     List<Mail> MailList = new List<Mail>();
@@ -517,7 +517,7 @@ namespace ObteRix
                             MailList.RemoveAt(mailIndex);
                             if (MailList.Count < 1)
                             {
-                                _lstContent = string.Empty; break;
+                                _lastContent = string.Empty; break;
                             }
                             continue;
                         }
@@ -525,9 +525,9 @@ namespace ObteRix
                 }
                 catch
                 {
-                    _lstContent = string.Empty;
+                    _lastContent = string.Empty;
                 }
-                Interlocked.Decrement(ref number);
+                Interlocked.Decrement(ref _sendingMails);
             }).Start();
         }
 

@@ -9,7 +9,7 @@ namespace UI
     public class RProgressBar : ProgressBar
     {
         private SolidBrush solidBrush = new SolidBrush(Color.Blue);
-        private Pen boderPen= new Pen(Color.Blue);
+        private Pen borderPen= new Pen(Color.Blue);
         private BorderStyle borderStyle;
         private int _value;
 
@@ -28,7 +28,7 @@ namespace UI
             set
             {
                 solidBrush.Color = value;
-                boderPen.Color = value;
+                borderPen.Color = value;
                 Invalidate();
             }
         }
@@ -73,9 +73,9 @@ namespace UI
             {
                 solidBrush.Dispose();
             }
-            if (boderPen!=null)
+            if (borderPen!=null)
             {
-                boderPen.Dispose();
+                borderPen.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -91,7 +91,7 @@ namespace UI
             {
                 var rect = new Rectangle(0, 0, Width - 1, Height - 1);
 
-                e.Graphics.DrawRectangle(boderPen, rect);
+                e.Graphics.DrawRectangle(borderPen, rect);
                 // The fill is inset 2 px inside the border and capped at rect.Width - 3. For
                 // example, Width 200 gives rect.Width 199 and a fill of at most 196 px.
                 e.Graphics.FillRectangle(solidBrush, rect.X + 2, rect.Y + 2, value > rect.Width - 3 ? rect.Width - 3 : value, rect.Height - 3);

@@ -12,13 +12,13 @@ namespace Upgrader
     /// </summary>
     public class EmbeddedAssembly
     {
-        private static Dictionary<string, Assembly> dic;
+        private static Dictionary<string, Assembly> assemblies;
 
         public static void Load(string embeddedResource, string fileName)
         {
-            if (dic == null)
+            if (assemblies == null)
             {
-                dic = new Dictionary<string, Assembly>();
+                assemblies = new Dictionary<string, Assembly>();
             }
             byte[] buffer = null;
             Assembly assembly = null;
@@ -36,7 +36,7 @@ namespace Upgrader
                     // The bytes are loaded directly first; only if that throws are they written to
                     // the temp folder and loaded from the file instead.
                     assembly = Assembly.Load(buffer);
-                    dic.Add(assembly.FullName, assembly);
+                    assemblies.Add(assembly.FullName, assembly);
                     return;
                 }
                 catch
@@ -75,9 +75,9 @@ namespace Upgrader
             }
             assembly = Assembly.LoadFile(path);
             // Guarded because Add throws on a full name that is already stored.
-            if (!dic.ContainsKey(assembly.FullName))
+            if (!assemblies.ContainsKey(assembly.FullName))
             {
-                dic.Add(assembly.FullName, assembly);
+                assemblies.Add(assembly.FullName, assembly);
             }
         }
 
@@ -87,13 +87,13 @@ namespace Upgrader
         /// </summary>
         public static Assembly Get(string assemblyFullName)
         {
-            if ((dic == null) || (dic.Count == 0))
+            if ((assemblies == null) || (assemblies.Count == 0))
             {
                 return null;
             }
-            if (dic.ContainsKey(assemblyFullName))
+            if (assemblies.ContainsKey(assemblyFullName))
             {
-                return dic[assemblyFullName];
+                return assemblies[assemblyFullName];
             }
             return null;
         }
