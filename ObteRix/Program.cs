@@ -110,10 +110,8 @@ namespace ObteRix
         {
             try
             {
-                FileVersionInfo appVersion = null; ;
-                FileVersionInfo resourceVersion = null;
-                appVersion = FileVersionInfo.GetVersionInfo(Path.Combine(Application.StartupPath, "selviNor.exe"));
-                resourceVersion = FileVersionInfo.GetVersionInfo(Path.Combine(Application.StartupPath, "iResource.dll"));
+                FileVersionInfo appVersion = FileVersionInfo.GetVersionInfo(Path.Combine(Application.StartupPath, "selviNor.exe"));
+                FileVersionInfo resourceVersion = FileVersionInfo.GetVersionInfo(Path.Combine(Application.StartupPath, "iResource.dll"));
                 if (appVersion == null) throw new Exception("未能获取主程序信息");
                 if (resourceVersion == null) throw new Exception("未能获取资源文件信息");
 

@@ -75,7 +75,7 @@ namespace Upgrader
                 {
                     // TextBox, ComboBox, Button and any control with a non-empty Tag are skipped
                     // with their whole subtree, so they keep their normal mouse behaviour.
-                    if (((!(child is TextBox) && !(child is ComboBox)) && !(child is Button)) && ((child.Tag == null) || string.IsNullOrEmpty(child.Tag.ToString())))
+                    if (!(child is TextBox) && !(child is ComboBox) && !(child is Button) && (child.Tag == null || string.IsNullOrEmpty(child.Tag.ToString())))
                     {
                         AddMouseEventRecursively(child, parent);
                     }

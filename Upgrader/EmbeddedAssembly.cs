@@ -55,18 +55,7 @@ namespace Upgrader
                 {
                     byte[] inputBuffer = File.ReadAllBytes(path);
                     string fileHash = BitConverter.ToString(provider.ComputeHash(inputBuffer)).Replace("-", string.Empty);
-                    if (resourceHash == fileHash)
-                    {
-                        sameFile = true;
-                    }
-                    else
-                    {
-                        sameFile = false;
-                    }
-                }
-                else
-                {
-                    sameFile = false;
+                    sameFile = resourceHash == fileHash;
                 }
             }
             if (!sameFile)

@@ -75,33 +75,33 @@ namespace Upgrader
             this.pnlTitleContainer.SuspendLayout();
             this.pnlButtons.SuspendLayout();
             base.SuspendLayout();
-            this.pnlTitleContainer.BackColor = Color.FromArgb(0, 0x80, 210);
+            this.pnlTitleContainer.BackColor = Color.FromArgb(0, 128, 210);
             this.pnlTitleContainer.Controls.Add(this.lblTitle);
             this.pnlTitleContainer.Controls.Add(this.lblClose);
             this.pnlTitleContainer.Dock = DockStyle.Top;
             this.pnlTitleContainer.Location = new Point(0, 0);
             this.pnlTitleContainer.Margin = new Padding(3, 4, 3, 4);
             this.pnlTitleContainer.Name = "pnlTitleContainer";
-            this.pnlTitleContainer.Size = new Size(0x133, 30);
+            this.pnlTitleContainer.Size = new Size(307, 30);
             this.pnlTitleContainer.TabIndex = 0;
             this.lblTitle.BackColor = Color.Transparent;
             this.lblTitle.Dock = DockStyle.Fill;
             this.lblTitle.FlatStyle = FlatStyle.Flat;
-            this.lblTitle.Font = new Font("微软雅黑", 13f, FontStyle.Regular, GraphicsUnit.Point, 0x86);
+            this.lblTitle.Font = new Font("微软雅黑", 13f, FontStyle.Regular, GraphicsUnit.Point, 134);
             this.lblTitle.ForeColor = Color.White;
             this.lblTitle.Location = new Point(0, 0);
             this.lblTitle.Name = "lblTitle";
             this.lblTitle.Padding = new Padding(5, 0, 0, 0);
-            this.lblTitle.Size = new Size(0x115, 30);
+            this.lblTitle.Size = new Size(277, 30);
             this.lblTitle.TabIndex = 1;
             this.lblTitle.Text = "升级出错";
             this.lblTitle.TextAlign = ContentAlignment.MiddleLeft;
             this.lblClose.BackColor = Color.Transparent;
             this.lblClose.Dock = DockStyle.Right;
             this.lblClose.FlatStyle = FlatStyle.Flat;
-            this.lblClose.Font = new Font("微软雅黑", 13f, FontStyle.Regular, GraphicsUnit.Point, 0x86);
+            this.lblClose.Font = new Font("微软雅黑", 13f, FontStyle.Regular, GraphicsUnit.Point, 134);
             this.lblClose.ForeColor = Color.White;
-            this.lblClose.Location = new Point(0x115, 0);
+            this.lblClose.Location = new Point(277, 0);
             this.lblClose.Name = "lblClose";
             this.lblClose.Size = new Size(30, 30);
             this.lblClose.TabIndex = 0;
@@ -109,11 +109,11 @@ namespace Upgrader
             this.lblClose.TextAlign = ContentAlignment.MiddleCenter;
             this.lblContent.BackColor = Color.White;
             this.lblContent.Dock = DockStyle.Fill;
-            this.lblContent.Font = new Font("微软雅黑", 11f, FontStyle.Regular, GraphicsUnit.Point, 0x86);
+            this.lblContent.Font = new Font("微软雅黑", 11f, FontStyle.Regular, GraphicsUnit.Point, 134);
             this.lblContent.Location = new Point(0, 30);
             this.lblContent.Name = "lblContent";
             this.lblContent.Padding = new Padding(20);
-            this.lblContent.Size = new Size(0x133, 90);
+            this.lblContent.Size = new Size(307, 90);
             this.lblContent.TabIndex = 1;
             this.lblContent.Text = "点击\"重新下载\"重新开始更新;点击\"退出\"启动程序";
             this.lblContent.TextAlign = ContentAlignment.MiddleCenter;
@@ -123,35 +123,35 @@ namespace Upgrader
             this.pnlButtons.Dock = DockStyle.Bottom;
             this.pnlButtons.Location = new Point(0, 120);
             this.pnlButtons.Name = "pnlButtons";
-            this.pnlButtons.Size = new Size(0x133, 35);
+            this.pnlButtons.Size = new Size(307, 35);
             this.pnlButtons.TabIndex = 2;
-            this.btnNo.BackColor = Color.FromArgb(0x9b, 0x9e, 0x9b);
+            this.btnNo.BackColor = Color.FromArgb(155, 158, 155);
             this.btnNo.DialogResult = DialogResult.Cancel;
             this.btnNo.FlatAppearance.BorderSize = 0;
             this.btnNo.FlatStyle = FlatStyle.Flat;
-            this.btnNo.Location = new Point(0xa5, 5);
+            this.btnNo.Location = new Point(165, 5);
             this.btnNo.Name = "btnNo";
-            this.btnNo.Size = new Size(0x4b, 0x19);
+            this.btnNo.Size = new Size(75, 25);
             this.btnNo.TabIndex = 1;
             this.btnNo.Text = "退出";
             this.btnNo.UseVisualStyleBackColor = false;
-            this.btnYes.BackColor = Color.FromArgb(0, 0x80, 210);
+            this.btnYes.BackColor = Color.FromArgb(0, 128, 210);
             this.btnYes.DialogResult = DialogResult.Yes;
             this.btnYes.FlatAppearance.BorderSize = 0;
             this.btnYes.FlatStyle = FlatStyle.Flat;
-            this.btnYes.Location = new Point(0x42, 5);
+            this.btnYes.Location = new Point(66, 5);
             this.btnYes.Name = "btnYes";
-            this.btnYes.Size = new Size(0x4b, 0x19);
+            this.btnYes.Size = new Size(75, 25);
             this.btnYes.TabIndex = 0;
             this.btnYes.Text = "重新下载";
             this.btnYes.UseVisualStyleBackColor = false;
             base.AutoScaleDimensions = new SizeF(7f, 17f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x133, 0x9b);
+            base.ClientSize = new Size(307, 155);
             base.Controls.Add(this.lblContent);
             base.Controls.Add(this.pnlButtons);
             base.Controls.Add(this.pnlTitleContainer);
-            base.Font = new Font("微软雅黑", 9f, FontStyle.Regular, GraphicsUnit.Point, 0x86);
+            base.Font = new Font("微软雅黑", 9f, FontStyle.Regular, GraphicsUnit.Point, 134);
             base.FormBorderStyle = FormBorderStyle.None;
             base.Margin = new Padding(3, 4, 3, 4);
             base.Name = "frmAlert";
@@ -171,7 +171,7 @@ namespace Upgrader
 
         private void lblClose_MouseEnter(object sender, EventArgs e)
         {
-            this.lblClose.BackColor = Color.FromArgb(0, 0x80, 250);
+            this.lblClose.BackColor = Color.FromArgb(0, 128, 250);
         }
 
         private void lblClose_MouseLeave(object sender, EventArgs e)
